@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[DisallowMultipleComponent]
+public class Pickup : MonoBehaviour {
+    [SerializeField]
+    private float timeAdd;
+
+    public float GetTimeAdd() {
+        return this.timeAdd;
+    }
+}
