@@ -338,7 +338,7 @@ public class ChunkGenerator : MonoBehaviour
             if (rotationAngle >= 0)
             {
                 elevation = 1;
-                block = WorldObjects.BlockType.SideRounded1 + tmp;
+                block = WorldObjects.BlockType.Slope + tmp;
             }
             else
             {

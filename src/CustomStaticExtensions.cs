@@ -79,7 +79,7 @@ public static class CustomStaticExtensions
     #endregion
     
     // given a list of likelihood, returns a picked element
-    public static int WeightedRandom(List<int> weights)
+    public static int WeightedRandom(this List<int> weights)
     {
         int totalsum = 0;
         for (int i = 0; i < weights.Count; i++)

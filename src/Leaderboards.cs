@@ -104,7 +104,7 @@ public class Leaderboards : MonoBehaviour {
         }
     }
 
-    public void OnAddScoreToLeaderboard(int scoreMillis, int level)
+    public void OnAddScoreToLeaderboard(int scoreMillis, int level = -1)
     {
         if (Social.localUser.authenticated)
         {

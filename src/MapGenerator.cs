@@ -84,16 +84,7 @@ public class MapGenerator : MonoBehaviour
     public GameObject GetChunkAt(Vector3 location)
     {
         int x = (int)Mathf.Floor(location.x / chunkSize);
-        if (location.x < 0)
-        {
-            x--;
-        }
-
         int y = (int)Mathf.Floor(location.z / chunkSize);
-        if (location.z < 0)
-        {
-            y--;
-        }
 
         return (GameObject)chunksInMemory[ChunkKey(x + currentLocation.x, y + currentLocation.y)];
     }
