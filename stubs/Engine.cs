@@ -49,8 +49,11 @@ namespace UnityEngine
             go.transform.root.gameObject.kept = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object =>
-            Engine.components.OfType<T>().FirstOrDefault(c => c != null && (c as Component).gameObject.activeInHierarchy);
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+
+        /// <summary>The components of that type on active objects, in creation order.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            Engine.components.OfType<T>().Where(c => c != null && (c as Component).gameObject.activeInHierarchy).ToArray();
     }
 
     public sealed class GameObject : Object
