@@ -61,13 +61,16 @@ static class SessionSteps
     /// <summary>From the menu into a running level: the loading run, the reload and 3-2-1-GO.</summary>
     public static string PlayLevel(this Session s) => s.Run("click Play", "wait 1.2", "wait 8", "wait 6");
 
+    static float circleAngle;
+
     /// <summary>Turns the joystick round, a full turn every 1.5 s, so that the snake circles where it is.</summary>
     public static string Circle(this Session s, float seconds)
     {
         var printed = new System.Text.StringBuilder();
-        for (float t = 0; t < seconds; t += 0.1f)
+        for (float t = 0; t < seconds - 0.01f; t += 0.1f)
         {
-            float a = t * 240 * Mathf.Deg2Rad, dx = MathF.Cos(a), dz = MathF.Sin(a);
+            circleAngle += 24 * Mathf.Deg2Rad;
+            float dx = MathF.Cos(circleAngle), dz = MathF.Sin(circleAngle);
             printed.Append(s.Run(FormattableString.Invariant($"stick {(dx - dz) / 2:0.###} {(dx + dz) / 2:0.###}"), "wait 0.1"));
         }
         return printed.ToString();
