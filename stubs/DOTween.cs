@@ -10,8 +10,8 @@ using UnityEngine.UI;
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public enum LoopType { Restart, Yoyo, Incremental }
-    public enum UpdateType { Normal, Late, Fixed, Manual }
+    public enum LoopType { Restart, Yoyo }
+    public enum UpdateType { Normal, Fixed }
 
     public class Tween
     {

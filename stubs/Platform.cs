@@ -32,7 +32,7 @@ namespace UnityEngine
         public const int width = 1080, height = 1920;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {

@@ -12,7 +12,6 @@ namespace GooglePlayGames.BasicApi
     {
         Success = 1,
         SuccessWithStale = 2,
-        InternalError = -2,
         NotAuthorized = -3,
         Timeout = -5,
     }
@@ -46,12 +45,12 @@ namespace GooglePlayGames
         {
             userName = displayName;
             id = playerId;
-            AvatarURL = avatarUrl;
+            this.avatarUrl = avatarUrl;
         }
 
         public string userName { get; }
         public string id { get; }
-        public string AvatarURL { get; }
+        public string avatarUrl { get; }
     }
 
     public class PlayGamesLocalUser : PlayGamesUserProfile, ILocalUser
@@ -88,7 +87,6 @@ namespace GooglePlayGames
         /// <summary>Keeps the board's best score.</summary>
         public void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (!user.authenticated) { callback(false); return; }
             best[board] = best.TryGetValue(board, out var b) ? Math.Max(b, score) : score;
             if (DebugLogEnabled) Console.WriteLine($"leaderboard {board}: reported {score}");
             callback(true);

@@ -25,7 +25,7 @@ public class GameOverTests
             printed = s.Circle(0.1f);
             int shown = int.Parse(Text("Timer").Substring(3));
             beeps[shown] += Regex.Matches(printed, "sound: beep").Count;
-            var red = UnityEngine.Object.FindObjectOfType<Timer>().GetComponent<TMPro.TMP_Text>().color == Color.red;
+            var red = UnityEngine.Object.FindObjectOfType<Timer>().GetComponent<TMPro.TMP_Text>().color.Equals(Color.red);
             Assert.Equal(shown < 6, red);
         }
         Assert.All(beeps.Skip(11), b => Assert.Equal(0, b));

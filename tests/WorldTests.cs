@@ -101,7 +101,8 @@ public class WorldTests
         Assert.Equal(new[] { 0f, 1f, 2f }, chunks.Select(c => c.GetChunk().x).Distinct().OrderBy(x => x));
         Assert.All(chunks, c => Assert.True(c.chunkBlocks.Count >= 225));
         var pool = WorldObjects.Instance.transform;
-        Assert.True(pool.childCount > 0);
-        Assert.All(Enumerable.Range(0, pool.childCount), i => Assert.Equal(-1000, pool.GetChild(i).position.x));
+        var pooled = pool.GetComponentsInChildren<Transform>().Where(t => t.parent == pool).ToList();
+        Assert.NotEmpty(pooled);
+        Assert.All(pooled, t => Assert.Equal(-1000, t.position.x));
     }
 }
