@@ -77,13 +77,12 @@ public class MenuTests
     [Fact]
     public void SignInReportsSavedScoresAndTheTotalAndShowsTheBoards()
     {
-        string printed = null;
         using var s = new Session(beforeStart: () =>
         {
             PlayerPrefs.SetFloat("level1", 10.5f);
             PlayerPrefs.SetFloat("level3", 4f);
         });
-        printed = s.Run("click Leaderboards", "wait 0.5");
+        var printed = s.Run("click Leaderboards", "wait 0.5");
         Assert.Contains("leaderboards:", printed);
         Assert.Contains("YOUR_LEVEL_1_LEADERBOARD_ID: 10500", printed);
         Assert.Contains("YOUR_LEVEL_3_LEADERBOARD_ID: 4000", printed);
