@@ -187,8 +187,7 @@ namespace UnityEngine
             Quaternion rot = rotation;
             bool was = gameObject.activeInHierarchy;
             parentTransform?.children.Remove(this);
-            parentTransform = newParent;
-            newParent?.children.Add(this);
+            Attach(newParent);
             position = pos;
             rotation = rot;
             Vector3 ps = newParent is null ? Vector3.one : newParent.lossyScale;
