@@ -33,8 +33,11 @@ namespace UnityEngine
         /// <summary>The distance and face normal where the ray enters, if it does within maxDistance.</summary>
         internal abstract bool Cast(Ray ray, float maxDistance, out float distance, out Vector3 normal);
 
-        protected static bool CastBox(Ray ray, Vector3 centre, Vector3 half, float maxDistance, out float distance, out Vector3 normal)
+        /// <summary>Casts against a box of the given local size about the centre, scaled as its object is.</summary>
+        protected bool CastBox(Ray ray, Vector3 size, float maxDistance, out float distance, out Vector3 normal)
         {
+            Vector3 s = transform.lossyScale, centre = WorldCenter;
+            var half = new Vector3(Mathf.Abs(s.x * size.x), Mathf.Abs(s.y * size.y), Mathf.Abs(s.z * size.z)) / 2;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
             int axis = 0;
             distance = 0;
@@ -64,22 +67,15 @@ namespace UnityEngine
     {
         public Vector3 size = Vector3.one;
 
-        internal override bool Cast(Ray ray, float maxDistance, out float distance, out Vector3 normal)
-        {
-            Vector3 s = transform.lossyScale;
-            var half = new Vector3(Mathf.Abs(s.x * size.x), Mathf.Abs(s.y * size.y), Mathf.Abs(s.z * size.z)) / 2;
-            return CastBox(ray, WorldCenter, half, maxDistance, out distance, out normal);
-        }
+        internal override bool Cast(Ray ray, float maxDistance, out float distance, out Vector3 normal) =>
+            CastBox(ray, size, maxDistance, out distance, out normal);
     }
 
     /// <summary>Tested as a box of its object's scale.</summary>
     public class MeshCollider : Collider
     {
-        internal override bool Cast(Ray ray, float maxDistance, out float distance, out Vector3 normal)
-        {
-            Vector3 s = transform.lossyScale;
-            return CastBox(ray, WorldCenter, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)) / 2, maxDistance, out distance, out normal);
-        }
+        internal override bool Cast(Ray ray, float maxDistance, out float distance, out Vector3 normal) =>
+            CastBox(ray, Vector3.one, maxDistance, out distance, out normal);
     }
 
     public class SphereCollider : Collider
