@@ -189,6 +189,7 @@ public class AudioController : MonoBehaviour
     private IEnumerator AudioSourceMuteAmbient( float time, int index)
     {
         float timeElapsed = 0;
+        float volume = _backgroundMusicAudioSource.volume;
         while (timeElapsed < time)
         {
             timeElapsed += Time.unscaledDeltaTime;
@@ -196,6 +197,7 @@ public class AudioController : MonoBehaviour
             yield return null;
         }
         
+        _backgroundMusicAudioSource.volume = volume;
         PlayBackgroundMusic(index);
     }
 }

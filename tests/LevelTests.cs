@@ -18,7 +18,7 @@ public class LevelTests
         Assert.Equal(50, Snake.speed);
         Assert.Equal(1, Time.timeScale);
 
-        s.Run("wait 8");
+        Assert.Contains("music: music1 at volume 0.15", s.Run("wait 8", "show"));
         Assert.Equal(2.5f, Snake.speed);
         Assert.Equal(0, Time.timeScale);
         Assert.Equal("3", Text("Countdown"));
