@@ -51,7 +51,7 @@ public class PlayerController : MonoBehaviour
 	            touchPosition = Input.touches[0].position;
 	            Ray toWorld = Camera.main.ScreenPointToRay(touchPosition);
 	            RaycastHit hit;
-	            if (Physics.Raycast(toWorld, out hit, _groundLayer.value)) {
+	            if (Physics.Raycast(toWorld, out hit, Mathf.Infinity, _groundLayer.value)) {
 	                _direction = new Vector3(hit.point.x - transform.position.x, 0, hit.point.z - transform.position.z);
 	            }
 

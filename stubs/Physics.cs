@@ -95,8 +95,8 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) =>
-            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, ~0);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
+            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 
         /// <summary>The nearest enabled collider on an active object of the mask's layers; none that holds the origin.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)

@@ -55,6 +55,11 @@ public class LevelTests
         Assert.Contains("no joystick on the screen", s.Run("stick 1 0"));
         s.Run("touch 1000 960", "wait 1");
         Assert.True(Vector3.Dot(Snake.BodyParts[0].forward, new Vector3(1, 0, -1).normalized) > 0.9f);
+        // A tree whose top is under the finger: the snake keeps to the ground there.
+        var ray = Camera.main.ScreenPointToRay(new Vector2(1000, 960));
+        s.Spawn(WorldObjects.BlockType.Tree, ray.origin + ray.direction * ((ray.origin.y - 3.4f) / -ray.direction.y) - new Vector3(0, 2.93f, 0));
+        s.Run("wait 0.2");
+        Assert.True(Vector3.Dot(Snake.BodyParts[0].forward, new Vector3(1, 0, -1).normalized) > 0.99f);
         s.Run("lift", "touch 540 1400", "wait 1.5");
         Assert.True(Vector3.Dot(Snake.BodyParts[0].forward, new Vector3(1, 0, 1).normalized) > 0.9f);
     }
