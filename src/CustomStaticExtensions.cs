@@ -84,14 +84,14 @@ public static class CustomStaticExtensions
         int totalsum = 0;
         for (int i = 0; i < weights.Count; i++)
             totalsum += weights[i];
-        // The int overload excludes its max, so the pick lies in 0..totalsum. For weights {2,3},
-        // picks 0-2 give 0 and picks 3-5 give 1.
-        int numberPicked = Random.Range(0, totalsum + 1);
+        // The int overload excludes its max, so the pick lies in 0..totalsum-1. For weights {2,3},
+        // picks 0-1 give 0 and picks 2-4 give 1.
+        int numberPicked = Random.Range(0, totalsum);
 
         totalsum = 0;
         for (int i = 0; i < weights.Count; i++)
         {
-            if (numberPicked <= totalsum + weights[i])
+            if (numberPicked < totalsum + weights[i])
                 return i;
             totalsum += weights[i];
         }

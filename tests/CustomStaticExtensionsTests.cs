@@ -21,11 +21,12 @@ public class CustomStaticExtensionsTests
         UnityEngine.Random.InitState(7);
         var picks = Enumerable.Range(0, 3000).Select(_ => new List<int> { 2, 3 }.WeightedRandom()).ToList();
         Assert.All(picks, p => Assert.InRange(p, 0, 1));
-        // Draws 0..5: 0, 1 and 2 give the first, 3, 4 and 5 the second.
-        Assert.InRange(picks.Count(p => p == 0), 1300, 1700);
+        // Draws 0..4: 0 and 1 give the first, 2, 3 and 4 the second.
+        Assert.InRange(picks.Count(p => p == 0), 1100, 1300);
         var skipping = Enumerable.Range(0, 3000).Select(_ => new List<int> { 1, 0, 4 }.WeightedRandom()).ToList();
         Assert.DoesNotContain(1, skipping);
-        Assert.InRange(skipping.Count(p => p == 0), 800, 1200);
+        Assert.InRange(skipping.Count(p => p == 0), 500, 700);
+        Assert.DoesNotContain(0, Enumerable.Range(0, 300).Select(_ => new List<int> { 0, 3 }.WeightedRandom()));
         Assert.Equal(0, new List<int>().WeightedRandom());
     }
 }
