@@ -64,7 +64,7 @@ public static class CustomStaticExtensions
 
     public static Vector2 Part(this Vector4 vector, bool secondPart)
     {
-        return secondPart ? new Vector2(vector.x, vector.y) : new Vector2(vector.z, vector.w);
+        return secondPart ? new Vector2(vector.z, vector.w) : new Vector2(vector.x, vector.y);
     }
 
     public static float AssignIfLower(this float f, float newF)

@@ -29,4 +29,12 @@ public class CustomStaticExtensionsTests
         Assert.DoesNotContain(0, Enumerable.Range(0, 300).Select(_ => new List<int> { 0, 3 }.WeightedRandom()));
         Assert.Equal(0, new List<int>().WeightedRandom());
     }
+
+    [Fact]
+    public void PartGivesTheFirstOrTheSecondHalf()
+    {
+        var range = new UnityEngine.Vector4(0, 0.3f, 0.7f, 1);
+        Assert.Equal(new UnityEngine.Vector2(0, 0.3f), range.Part(false));
+        Assert.Equal(new UnityEngine.Vector2(0.7f, 1), range.Part(true));
+    }
 }
