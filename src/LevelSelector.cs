@@ -61,9 +61,9 @@ public class LevelSelector : MonoBehaviour
             if (SessionManager.Instance != null)
             {
                 selectedId = SessionManager.Instance.lastLevelPlayed;
+                SessionManager.Instance.levelPlayed = false;
             }
 
-            SessionManager.Instance.levelPlayed = false;
             ChangeSelection(0);
         }
         else
