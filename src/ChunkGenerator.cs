@@ -206,14 +206,14 @@ public class ChunkGenerator : MonoBehaviour
                 // Spawn tree at position with random rotation.
                 if (tree)
                 {
-                    GameObject tmp = InstantiateObject(WorldObjects.BlockType.Tree, new Vector3(a, elevation + 0.47f, b));
+                    GameObject tmp = InstantiateObject(WorldObjects.BlockType.Tree, new Vector3(a, elevation * elevationRange + 0.47f, b));
                     tmp.transform.rotation = Quaternion.Euler(0, Random.Range(0, 360), 0);
                 }
 
                 // Spawn vegetation grass.
                 if (grass)
                 {
-                    InstantiateObject(WorldObjects.BlockType.Grass, new Vector3(a, elevation + 1.0f, b));
+                    InstantiateObject(WorldObjects.BlockType.Grass, new Vector3(a, elevation * elevationRange + 1.0f, b));
                 }
 
                 // Spawn pickup.
@@ -221,7 +221,7 @@ public class ChunkGenerator : MonoBehaviour
                 {
                     if(SessionManager.Instance == null || !SessionManager.Instance.ScreenshotMode)
                     {
-                        InstantiateObject(WorldObjects.BlockType.Pickup, new Vector3(a, elevation + 1.0f, b));
+                        InstantiateObject(WorldObjects.BlockType.Pickup, new Vector3(a, elevation * elevationRange + 1.0f, b));
                     }
                 }
 

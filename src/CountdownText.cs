@@ -67,7 +67,8 @@ public class CountdownText : MonoBehaviour
 
                 Time.timeScale = 1;
                 
-                SessionManager.Instance.levelFullyLoaded = true;
+                if (SessionManager.Instance != null)
+                    SessionManager.Instance.levelFullyLoaded = true;
             }).SetDelay(1.6f);
         }
     }

@@ -13,7 +13,7 @@ public class RandomCloudFloating : MonoBehaviour
     {
         if (cloudMeshes.Length > 0)
         {
-            int meshIndex = UnityEngine.Random.Range(0, cloudMeshes.Length-1);
+            int meshIndex = UnityEngine.Random.Range(0, cloudMeshes.Length);
             GetComponent<MeshFilter>().mesh = cloudMeshes[meshIndex];
             // Mesh index 2 is shown at half scale.
             if (meshIndex == 2)
