@@ -249,7 +249,7 @@ public class ChunkGenerator : MonoBehaviour
 
                         if (!skip)
                         {
-                            InstantiateObject((WorldObjects.BlockType)9 + enemy, new Vector3(a, elevation * elevationRange + 0.6f, b));
+                            InstantiateObject(WorldObjects.BlockType.Enemy + enemy, new Vector3(a, elevation * elevationRange + 0.6f, b));
                         }
 
                     }
@@ -260,11 +260,11 @@ public class ChunkGenerator : MonoBehaviour
                 {
                     if(obstacle < 6)
                     {
-                        InstantiateObject((WorldObjects.BlockType)12 + obstacle, new Vector3(a, elevation * elevationRange, b));
+                        InstantiateObject(WorldObjects.BlockType.BigObstacle7x7 + obstacle, new Vector3(a, elevation * elevationRange, b));
                     }
                     else
                     {
-                        var tmp = InstantiateObject((WorldObjects.BlockType)12 + obstacle, new Vector3(a, elevation * elevationRange, b));
+                        var tmp = InstantiateObject(WorldObjects.BlockType.BigObstacle7x7 + obstacle, new Vector3(a, elevation * elevationRange, b));
                         tmp.transform.rotation = Quaternion.Euler(0, Random.Range(0,4) * 90, 0);
                     }
                 }
