@@ -333,12 +333,12 @@ public class ChunkGenerator : MonoBehaviour
         }
         else if (noise > _slopeElevation)
         {
-            int tmp = 0;
-            rotationAngle = GetSlopeAngle(x, y, _highElevation, _slopeElevation, out tmp);
+            int slopeMode = 0;
+            rotationAngle = GetSlopeAngle(x, y, _highElevation, _slopeElevation, out slopeMode);
             if (rotationAngle >= 0)
             {
                 elevation = 1;
-                block = WorldObjects.BlockType.Slope + tmp;
+                block = WorldObjects.BlockType.Slope + slopeMode;
             }
             else
             {
