@@ -45,7 +45,7 @@ public class AudioController : MonoBehaviour
         _audioListener = GetComponent<AudioListener>();
 
         //initialize the default audios sources
-        InititializeBackgroundMusicAudioSource();
+        InitializeBackgroundMusicAudioSource();
 
         //start the game with background music
         if (!IsBackgroundMusicPlaying())
@@ -116,7 +116,7 @@ public class AudioController : MonoBehaviour
         return false;
     }
 
-    private void InititializeBackgroundMusicAudioSource()
+    private void InitializeBackgroundMusicAudioSource()
     {
         _backgroundMusicAudioSource = _audioListener.gameObject.AddComponent<AudioSource>();
     }

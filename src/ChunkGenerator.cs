@@ -100,13 +100,13 @@ public class ChunkGenerator : MonoBehaviour
     /// Initialize all data and calculate chunk.
     /// </summary>
     /// <param name="globalX">Global x position relative to center chunk.</param>
-    /// <param name="gloablY">Global y position relative to center chunk.</param>
+    /// <param name="globalY">Global y position relative to center chunk.</param>
     /// <param name="localX">Local x position relative to center chunk.</param>
     /// <param name="localY">Local y position relative to center chunk.</param>
-    public void Init(int globalX, int gloablY, int localX, int localY)
+    public void Init(int globalX, int globalY, int localX, int localY)
     {
         _chunkX = globalX;
-        _chunkY = gloablY;
+        _chunkY = globalY;
 
         _localX = localX;
         _localY = localY;
