@@ -41,9 +41,9 @@ public static class CustomStaticExtensions
         var minutes = (int) (value / 60);
         var seconds = (int) (value % 60);
         // The third field is hundredths of a second, so 75.456 gives "01:15:45".
-        var millisec = (int) ((value - (int) value) * 100);
+        var hundredths = (int) ((value - (int) value) * 100);
 
-        return string.Format("{0:00}:{1:00}:{2:00}", minutes, seconds, millisec);
+        return string.Format("{0:00}:{1:00}:{2:00}", minutes, seconds, hundredths);
     }
 
     public static string FormatTimeLong(this float value)

@@ -45,15 +45,15 @@ public class Timer : MonoBehaviour
             // 6.1 s, then each quarter second from 3.1 s.
             if (timeLeft <= 11.1f)
             {
-                int millesecondBefore = (int) ((timeLeft - (int) timeLeft) * 100f);
-                int millesecondAfter = (int) (((timeLeft - Time.deltaTime)-(int) (timeLeft-Time.deltaTime))*100);
+                int hundredthsBefore = (int) ((timeLeft - (int) timeLeft) * 100f);
+                int hundredthsAfter = (int) (((timeLeft - Time.deltaTime)-(int) (timeLeft-Time.deltaTime))*100);
              
                 // A mark is detected when this frame's deltaTime crosses it. For example, 5.52
                 // minus 0.03 crosses the .50 mark, since 52 falls to 49.
                 if ((int) timeLeft > (int) (timeLeft - Time.deltaTime)  ||
-                        (timeLeft <= 6.1f  && millesecondBefore>50&&millesecondAfter<=50)||
-                    (timeLeft <= 3.1f  && ((millesecondBefore>25 && millesecondAfter<=25) ||
-                                            (millesecondBefore>75 && millesecondAfter<=75))) )
+                        (timeLeft <= 6.1f  && hundredthsBefore>50&&hundredthsAfter<=50)||
+                    (timeLeft <= 3.1f  && ((hundredthsBefore>25 && hundredthsAfter<=25) ||
+                                            (hundredthsBefore>75 && hundredthsAfter<=75))) )
                 {
                     transform.DOPop();
                     AudioController.Instance.PlayCountdownBeepEffect();
