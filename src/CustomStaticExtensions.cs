@@ -14,11 +14,11 @@ public static class CustomStaticExtensions
         camera.DOColor(newColor, 0.35f);
     }
 
-    public static void DOPop(this Transform text)
+    public static void DOPop(this Transform target)
     {
-        text.DOKill();
-        text.localScale = Vector3.one;
-        text.DOPunchScale(Vector3.one * 0.1f, 0.5f, 1, 0);
+        target.DOKill();
+        target.localScale = Vector3.one;
+        target.DOPunchScale(Vector3.one * 0.1f, 0.5f, 1, 0);
     }
 
     /// <summary>

@@ -173,9 +173,9 @@ public class LevelSelector : MonoBehaviour
         }
     }
     
-    public void ToggleCredits(bool settings)
+    public void ToggleCredits(bool credits)
     {
-        if (settings)
+        if (credits)
         {
             FadeCanvasGroup(creditsScreen, true);
             FadeCanvasGroup(levelSelectionView, false);
