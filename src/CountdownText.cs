@@ -7,13 +7,6 @@ using UnityEngine.Serialization;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-#region
-using static DG.Tweening.ShortcutExtensionsTextMeshProUGUI;
-using static DG.Tweening.ShortcutExtensions46;
-using static DG.Tweening.TweenSettingsExtensions;
-
-#endregion
-
 [DisallowMultipleComponent]
 public class CountdownText : MonoBehaviour
 {

@@ -8,13 +8,6 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
-#region
-using UnityEngine.Purchasing.Extension;
-
-using static DG.Tweening.ShortcutExtensions;
-
-#endregion
-
 [DisallowMultipleComponent]
 public class LevelSelector : MonoBehaviour
 {
