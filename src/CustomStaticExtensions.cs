@@ -10,7 +10,6 @@ public static class CustomStaticExtensions
     public static void DOPopColor(this Camera camera, Color newColor)
     {
         camera.DOKill();
-        camera.backgroundColor = camera.backgroundColor;
         camera.DOColor(newColor, 0.35f);
     }
 
