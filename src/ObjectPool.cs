@@ -27,8 +27,7 @@ public class ObjectPool {
         }
         
         available = new Stack<GameObject>(poolInitialSize);
-        used = new HashSet<GameObject>(new List<GameObject>(poolInitialSize));
-        used.Clear();
+        used = new HashSet<GameObject>();
         for (var i = 0; i < poolInitialSize; i++) {
             TrueInstantiateNewObject();
         }
